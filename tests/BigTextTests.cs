@@ -10,17 +10,17 @@ using Xunit;
 public class BigTextTests
 {
     // Starts the program through its own Main on a UI thread, runs act on that thread once the
-    // window is up, then closes the window and waits for Main to return.
+    // window manager has placed and activated the window, then closes it and waits for Main.
     static void WithProgram(Action<Big_Text> act)
     {
         var main = new Thread(() => typeof(Big_Text).Assembly.EntryPoint.Invoke(null, null));
         main.SetApartmentState(ApartmentState.STA);
         main.Start();
         Big_Text form = null;
-        for (int i = 0; i < 500 && (form == null || !form.IsHandleCreated || !form.Visible); i++)
+        for (int i = 0; i < 500 && form == null; i++)
         {
             Thread.Sleep(20);
-            form = Application.OpenForms.OfType<Big_Text>().FirstOrDefault();
+            form = Form.ActiveForm as Big_Text;
         }
         Assert.NotNull(form);
         try
@@ -111,11 +111,13 @@ public class BigTextTests
         });
     }
 
-    static void Mouse(Control control, string handler, MouseButtons button, Point local)
+    // Puts the real cursor on the control's local point and raises the mouse event there.
+    static Point Mouse(Control control, string handler, MouseButtons button, Point local)
     {
-        Cursor.Position = control.PointToScreen(local);
+        Point screen = Cursor.Position = control.PointToScreen(local);
         typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
             .Invoke(control, new object[] { new MouseEventArgs(button, 1, local.X, local.Y, 0) });
+        return screen;
     }
 
     [Theory]
@@ -126,10 +128,9 @@ public class BigTextTests
         WithProgram(form =>
         {
             Control header = Find(form, part);
-            Point start = form.Location;
-            Mouse(header, "OnMouseDown", MouseButtons.Left, new Point(10, 10));
-            Mouse(header, "OnMouseMove", MouseButtons.Left, new Point(60, 40));
-            Assert.Equal(new Point(start.X + 50, start.Y + 30), form.Location);
+            Point pressed = form.PointToClient(Mouse(header, "OnMouseDown", MouseButtons.Left, new Point(10, 10)));
+            Point cursor = Mouse(header, "OnMouseMove", MouseButtons.Left, new Point(60, 40));
+            Assert.Equal(new Point(cursor.X - pressed.X, cursor.Y - pressed.Y), form.Location);
 
             Point moved = form.Location;
             Mouse(header, "OnMouseMove", MouseButtons.None, new Point(30, 30));
