@@ -2129,12 +2129,13 @@ namespace SimpleDiscordBigTextTool
         }
 
         /// <summary>
-        /// The offset is taken relative to the label itself, and the label sits inside the header
-        /// panel rather than at its corner.
+        /// The label sits inside the header panel rather than at its corner, so its position is
+        /// added to the press point to give the offset from the form's corner, as the move
+        /// handlers expect.
         /// </summary>
         private void Label1_MouseDown(object sender, MouseEventArgs e)
         {
-            Mouse_Move = new Point(0 - e.X, 0 - e.Y);
+            Mouse_Move = new Point(0 - e.X - Label1.Left, 0 - e.Y - Label1.Top);
         }
 
         /// <summary>

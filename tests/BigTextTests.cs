@@ -123,6 +123,7 @@ public class BigTextTests
     [Theory]
     [InlineData("Panel1")]
     [InlineData("PictureBox1")]
+    [InlineData("Label1")]
     public void DraggingTheHeaderKeepsTheWindowUnderTheCursor(string part)
     {
         WithProgram(form =>
