@@ -2186,76 +2186,64 @@ namespace SimpleDiscordBigTextTool
             // The whole Text is rebuilt and reassigned on each press, so the cost grows with the
             // length of the output. Any selection or caret position the user made in the box is
             // reset.
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :one:";
+            RichTextBox1.Text += " :one:";
         }
 
         private void Button6_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :two:";
+            RichTextBox1.Text += " :two:";
         }
 
         private void Button7_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :three:";
+            RichTextBox1.Text += " :three:";
         }
 
         private void Button8_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :four:";
+            RichTextBox1.Text += " :four:";
         }
 
         private void Button9_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :five:";
+            RichTextBox1.Text += " :five:";
         }
 
         private void Button10_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :six:";
+            RichTextBox1.Text += " :six:";
         }
 
         private void Button11_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :seven:";
+            RichTextBox1.Text += " :seven:";
         }
 
         private void Button12_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :eight:";
+            RichTextBox1.Text += " :eight:";
         }
 
         private void Button13_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :nine:";
+            RichTextBox1.Text += " :nine:";
         }
 
         private void Button14_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :zero:";
+            RichTextBox1.Text += " :zero:";
         }
 
         private void Button15_Click(object sender, EventArgs e)
         {
             // Letters map to regional_indicator shortcodes, which the chat app shows as large
             // letter tiles. Every letter handler below follows this pattern.
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_q:";
+            RichTextBox1.Text += " :regional_indicator_q:";
         }
 
         private void Button16_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_w:";
+            RichTextBox1.Text += " :regional_indicator_w:";
         }
 
         /// <summary>
@@ -2264,50 +2252,42 @@ namespace SimpleDiscordBigTextTool
         /// </summary>
         private void Button21_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_e:";
+            RichTextBox1.Text += " :regional_indicator_e:";
         }
 
         private void Button20_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_r:";
+            RichTextBox1.Text += " :regional_indicator_r:";
         }
 
         private void Button19_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_t:";
+            RichTextBox1.Text += " :regional_indicator_t:";
         }
 
         private void Button18_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_y:";
+            RichTextBox1.Text += " :regional_indicator_y:";
         }
 
         private void Button17_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_u:";
+            RichTextBox1.Text += " :regional_indicator_u:";
         }
 
         private void Button22_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_i:";
+            RichTextBox1.Text += " :regional_indicator_i:";
         }
 
         private void Button23_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_o:";
+            RichTextBox1.Text += " :regional_indicator_o:";
         }
 
         private void Button24_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_p:";
+            RichTextBox1.Text += " :regional_indicator_p:";
         }
 
         /// <summary>
@@ -2321,56 +2301,47 @@ namespace SimpleDiscordBigTextTool
 
         private void Button26_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_a:";
+            RichTextBox1.Text += " :regional_indicator_a:";
         }
 
         private void Button25_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_s:";
+            RichTextBox1.Text += " :regional_indicator_s:";
         }
 
         private void Button27_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_d:";
+            RichTextBox1.Text += " :regional_indicator_d:";
         }
 
         private void Button28_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_f:";
+            RichTextBox1.Text += " :regional_indicator_f:";
         }
 
         private void Button29_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_g:";
+            RichTextBox1.Text += " :regional_indicator_g:";
         }
 
         private void Button30_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_h:";
+            RichTextBox1.Text += " :regional_indicator_h:";
         }
 
         private void Button31_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_j:";
+            RichTextBox1.Text += " :regional_indicator_j:";
         }
 
         private void Button32_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_k:";
+            RichTextBox1.Text += " :regional_indicator_k:";
         }
 
         private void Button33_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_l:";
+            RichTextBox1.Text += " :regional_indicator_l:";
         }
 
         /// <summary>
@@ -2384,71 +2355,60 @@ namespace SimpleDiscordBigTextTool
 
         private void Button35_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_z:";
+            RichTextBox1.Text += " :regional_indicator_z:";
         }
 
         private void Button36_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_x:";
+            RichTextBox1.Text += " :regional_indicator_x:";
         }
 
         private void Button37_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_c:";
+            RichTextBox1.Text += " :regional_indicator_c:";
         }
 
         private void Button38_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_v:";
+            RichTextBox1.Text += " :regional_indicator_v:";
         }
 
         private void Button39_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_b:";
+            RichTextBox1.Text += " :regional_indicator_b:";
         }
 
         private void Button40_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_n:";
+            RichTextBox1.Text += " :regional_indicator_n:";
         }
 
         private void Button34_Click(object sender, EventArgs e)
         {
             // This is the handler for the key whose caption is set to "m".
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :regional_indicator_m:";
+            RichTextBox1.Text += " :regional_indicator_m:";
         }
 
         private void Button41_Click(object sender, EventArgs e)
         {
             // The arrow keys' captions show emoji characters, but the output uses the text
             // shortcodes, so the chat app renders them.
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :arrow_up:";
+            RichTextBox1.Text += " :arrow_up:";
         }
 
         private void Button43_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :arrow_down:";
+            RichTextBox1.Text += " :arrow_down:";
         }
 
         private void Button44_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :arrow_left:";
+            RichTextBox1.Text += " :arrow_left:";
         }
 
         private void Button42_Click(object sender, EventArgs e)
         {
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + " :arrow_right:";
+            RichTextBox1.Text += " :arrow_right:";
         }
 
         private void Button45_Click(object sender, EventArgs e)
@@ -2456,8 +2416,7 @@ namespace SimpleDiscordBigTextTool
             // The space key appends three plain spaces rather than a shortcode. Together with the
             // leading space of the next code, this leaves a visible gap between words. For
             // example, "A", Space, "B" gives " :regional_indicator_a:    :regional_indicator_b:".
-            RichTextBox richTextBox;
-            (richTextBox = RichTextBox1).Text = richTextBox.Text + "   ";
+            RichTextBox1.Text += "   ";
         }
     }
 }
