@@ -2099,7 +2099,7 @@ namespace SimpleDiscordBigTextTool
             // Stores the negated press point, measured from this control's own top-left corner, so
             // a later move can subtract it from the screen cursor. For example, a press at (30,
             // 10) stores (-30, -10).
-            Mouse_Move = new Point(0 - e.X, 0 - e.Y);
+            Mouse_Move = new Point(-e.X, -e.Y);
         }
 
         /// <summary>
@@ -2135,7 +2135,7 @@ namespace SimpleDiscordBigTextTool
         /// </summary>
         private void Label1_MouseDown(object sender, MouseEventArgs e)
         {
-            Mouse_Move = new Point(0 - e.X - Label1.Left, 0 - e.Y - Label1.Top);
+            Mouse_Move = new Point(-e.X - Label1.Left, -e.Y - Label1.Top);
         }
 
         /// <summary>
@@ -2158,7 +2158,7 @@ namespace SimpleDiscordBigTextTool
         /// </summary>
         private void PictureBox1_MouseDown(object sender, MouseEventArgs e)
         {
-            Mouse_Move = new Point(0 - e.X, 0 - e.Y);
+            Mouse_Move = new Point(-e.X, -e.Y);
         }
 
         /// <summary>
