@@ -1887,8 +1887,7 @@ namespace SimpleDiscordBigTextTool
             set
             {
                 MouseEventHandler obj = Label1_MouseDown;
-                // The MouseMove handler wired here is the method named Lable1_MouseMove.
-                MouseEventHandler value2 = Lable1_MouseMove;
+                MouseEventHandler value2 = Label1_MouseMove;
                 if (_Label1 != null)
                 {
                     _Label1.MouseDown -= obj;
@@ -2142,7 +2141,7 @@ namespace SimpleDiscordBigTextTool
         /// This follows the same rule as Panel1_MouseMove, using the offset stored by
         /// Label1_MouseDown or by whichever header control was pressed last.
         /// </summary>
-        private void Lable1_MouseMove(object sender, MouseEventArgs e)
+        private void Label1_MouseMove(object sender, MouseEventArgs e)
         {
             if (e.Button == MouseButtons.Left)
             {
