@@ -816,10 +816,9 @@ namespace SimpleDiscordBigTextTool
                 // This detaches the Click handler from the old button before replacing it, then
                 // attaches it to the new one. That way a button never fires twice, and a discarded
                 // button stops feeding the output box.
-                EventHandler obj = Button4_Click;
                 if (_Button4 != null)
                 {
-                    _Button4.Click -= obj;
+                    _Button4.Click -= Button4_Click;
                 }
 
                 _Button4 = value;
@@ -828,7 +827,7 @@ namespace SimpleDiscordBigTextTool
                 // RichTextBox1 only work while it is non-null.
                 if (_Button4 != null)
                 {
-                    _Button4.Click += obj;
+                    _Button4.Click += Button4_Click;
                 }
             }
         }
@@ -843,16 +842,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button5_Click;
                 if (_Button5 != null)
                 {
-                    _Button5.Click -= obj;
+                    _Button5.Click -= Button5_Click;
                 }
 
                 _Button5 = value;
                 if (_Button5 != null)
                 {
-                    _Button5.Click += obj;
+                    _Button5.Click += Button5_Click;
                 }
             }
         }
@@ -867,16 +865,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button6_Click;
                 if (_Button6 != null)
                 {
-                    _Button6.Click -= obj;
+                    _Button6.Click -= Button6_Click;
                 }
 
                 _Button6 = value;
                 if (_Button6 != null)
                 {
-                    _Button6.Click += obj;
+                    _Button6.Click += Button6_Click;
                 }
             }
         }
@@ -891,16 +888,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button7_Click;
                 if (_Button7 != null)
                 {
-                    _Button7.Click -= obj;
+                    _Button7.Click -= Button7_Click;
                 }
 
                 _Button7 = value;
                 if (_Button7 != null)
                 {
-                    _Button7.Click += obj;
+                    _Button7.Click += Button7_Click;
                 }
             }
         }
@@ -915,16 +911,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button8_Click;
                 if (_Button8 != null)
                 {
-                    _Button8.Click -= obj;
+                    _Button8.Click -= Button8_Click;
                 }
 
                 _Button8 = value;
                 if (_Button8 != null)
                 {
-                    _Button8.Click += obj;
+                    _Button8.Click += Button8_Click;
                 }
             }
         }
@@ -939,16 +934,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button9_Click;
                 if (_Button9 != null)
                 {
-                    _Button9.Click -= obj;
+                    _Button9.Click -= Button9_Click;
                 }
 
                 _Button9 = value;
                 if (_Button9 != null)
                 {
-                    _Button9.Click += obj;
+                    _Button9.Click += Button9_Click;
                 }
             }
         }
@@ -963,16 +957,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button10_Click;
                 if (_Button10 != null)
                 {
-                    _Button10.Click -= obj;
+                    _Button10.Click -= Button10_Click;
                 }
 
                 _Button10 = value;
                 if (_Button10 != null)
                 {
-                    _Button10.Click += obj;
+                    _Button10.Click += Button10_Click;
                 }
             }
         }
@@ -987,16 +980,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button11_Click;
                 if (_Button11 != null)
                 {
-                    _Button11.Click -= obj;
+                    _Button11.Click -= Button11_Click;
                 }
 
                 _Button11 = value;
                 if (_Button11 != null)
                 {
-                    _Button11.Click += obj;
+                    _Button11.Click += Button11_Click;
                 }
             }
         }
@@ -1011,16 +1003,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button12_Click;
                 if (_Button12 != null)
                 {
-                    _Button12.Click -= obj;
+                    _Button12.Click -= Button12_Click;
                 }
 
                 _Button12 = value;
                 if (_Button12 != null)
                 {
-                    _Button12.Click += obj;
+                    _Button12.Click += Button12_Click;
                 }
             }
         }
@@ -1035,16 +1026,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button13_Click;
                 if (_Button13 != null)
                 {
-                    _Button13.Click -= obj;
+                    _Button13.Click -= Button13_Click;
                 }
 
                 _Button13 = value;
                 if (_Button13 != null)
                 {
-                    _Button13.Click += obj;
+                    _Button13.Click += Button13_Click;
                 }
             }
         }
@@ -1059,16 +1049,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button14_Click;
                 if (_Button14 != null)
                 {
-                    _Button14.Click -= obj;
+                    _Button14.Click -= Button14_Click;
                 }
 
                 _Button14 = value;
                 if (_Button14 != null)
                 {
-                    _Button14.Click += obj;
+                    _Button14.Click += Button14_Click;
                 }
             }
         }
@@ -1083,16 +1072,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button15_Click;
                 if (_Button15 != null)
                 {
-                    _Button15.Click -= obj;
+                    _Button15.Click -= Button15_Click;
                 }
 
                 _Button15 = value;
                 if (_Button15 != null)
                 {
-                    _Button15.Click += obj;
+                    _Button15.Click += Button15_Click;
                 }
             }
         }
@@ -1107,16 +1095,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button16_Click;
                 if (_Button16 != null)
                 {
-                    _Button16.Click -= obj;
+                    _Button16.Click -= Button16_Click;
                 }
 
                 _Button16 = value;
                 if (_Button16 != null)
                 {
-                    _Button16.Click += obj;
+                    _Button16.Click += Button16_Click;
                 }
             }
         }
@@ -1131,16 +1118,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button17_Click;
                 if (_Button17 != null)
                 {
-                    _Button17.Click -= obj;
+                    _Button17.Click -= Button17_Click;
                 }
 
                 _Button17 = value;
                 if (_Button17 != null)
                 {
-                    _Button17.Click += obj;
+                    _Button17.Click += Button17_Click;
                 }
             }
         }
@@ -1155,16 +1141,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button18_Click;
                 if (_Button18 != null)
                 {
-                    _Button18.Click -= obj;
+                    _Button18.Click -= Button18_Click;
                 }
 
                 _Button18 = value;
                 if (_Button18 != null)
                 {
-                    _Button18.Click += obj;
+                    _Button18.Click += Button18_Click;
                 }
             }
         }
@@ -1179,16 +1164,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button19_Click;
                 if (_Button19 != null)
                 {
-                    _Button19.Click -= obj;
+                    _Button19.Click -= Button19_Click;
                 }
 
                 _Button19 = value;
                 if (_Button19 != null)
                 {
-                    _Button19.Click += obj;
+                    _Button19.Click += Button19_Click;
                 }
             }
         }
@@ -1203,16 +1187,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button20_Click;
                 if (_Button20 != null)
                 {
-                    _Button20.Click -= obj;
+                    _Button20.Click -= Button20_Click;
                 }
 
                 _Button20 = value;
                 if (_Button20 != null)
                 {
-                    _Button20.Click += obj;
+                    _Button20.Click += Button20_Click;
                 }
             }
         }
@@ -1227,16 +1210,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button21_Click;
                 if (_Button21 != null)
                 {
-                    _Button21.Click -= obj;
+                    _Button21.Click -= Button21_Click;
                 }
 
                 _Button21 = value;
                 if (_Button21 != null)
                 {
-                    _Button21.Click += obj;
+                    _Button21.Click += Button21_Click;
                 }
             }
         }
@@ -1251,16 +1233,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button22_Click;
                 if (_Button22 != null)
                 {
-                    _Button22.Click -= obj;
+                    _Button22.Click -= Button22_Click;
                 }
 
                 _Button22 = value;
                 if (_Button22 != null)
                 {
-                    _Button22.Click += obj;
+                    _Button22.Click += Button22_Click;
                 }
             }
         }
@@ -1275,16 +1256,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button23_Click;
                 if (_Button23 != null)
                 {
-                    _Button23.Click -= obj;
+                    _Button23.Click -= Button23_Click;
                 }
 
                 _Button23 = value;
                 if (_Button23 != null)
                 {
-                    _Button23.Click += obj;
+                    _Button23.Click += Button23_Click;
                 }
             }
         }
@@ -1299,16 +1279,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button24_Click;
                 if (_Button24 != null)
                 {
-                    _Button24.Click -= obj;
+                    _Button24.Click -= Button24_Click;
                 }
 
                 _Button24 = value;
                 if (_Button24 != null)
                 {
-                    _Button24.Click += obj;
+                    _Button24.Click += Button24_Click;
                 }
             }
         }
@@ -1323,16 +1302,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button25_Click;
                 if (_Button25 != null)
                 {
-                    _Button25.Click -= obj;
+                    _Button25.Click -= Button25_Click;
                 }
 
                 _Button25 = value;
                 if (_Button25 != null)
                 {
-                    _Button25.Click += obj;
+                    _Button25.Click += Button25_Click;
                 }
             }
         }
@@ -1347,16 +1325,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button26_Click;
                 if (_Button26 != null)
                 {
-                    _Button26.Click -= obj;
+                    _Button26.Click -= Button26_Click;
                 }
 
                 _Button26 = value;
                 if (_Button26 != null)
                 {
-                    _Button26.Click += obj;
+                    _Button26.Click += Button26_Click;
                 }
             }
         }
@@ -1371,16 +1348,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button27_Click;
                 if (_Button27 != null)
                 {
-                    _Button27.Click -= obj;
+                    _Button27.Click -= Button27_Click;
                 }
 
                 _Button27 = value;
                 if (_Button27 != null)
                 {
-                    _Button27.Click += obj;
+                    _Button27.Click += Button27_Click;
                 }
             }
         }
@@ -1395,16 +1371,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button28_Click;
                 if (_Button28 != null)
                 {
-                    _Button28.Click -= obj;
+                    _Button28.Click -= Button28_Click;
                 }
 
                 _Button28 = value;
                 if (_Button28 != null)
                 {
-                    _Button28.Click += obj;
+                    _Button28.Click += Button28_Click;
                 }
             }
         }
@@ -1419,16 +1394,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button29_Click;
                 if (_Button29 != null)
                 {
-                    _Button29.Click -= obj;
+                    _Button29.Click -= Button29_Click;
                 }
 
                 _Button29 = value;
                 if (_Button29 != null)
                 {
-                    _Button29.Click += obj;
+                    _Button29.Click += Button29_Click;
                 }
             }
         }
@@ -1443,16 +1417,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button30_Click;
                 if (_Button30 != null)
                 {
-                    _Button30.Click -= obj;
+                    _Button30.Click -= Button30_Click;
                 }
 
                 _Button30 = value;
                 if (_Button30 != null)
                 {
-                    _Button30.Click += obj;
+                    _Button30.Click += Button30_Click;
                 }
             }
         }
@@ -1467,16 +1440,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button31_Click;
                 if (_Button31 != null)
                 {
-                    _Button31.Click -= obj;
+                    _Button31.Click -= Button31_Click;
                 }
 
                 _Button31 = value;
                 if (_Button31 != null)
                 {
-                    _Button31.Click += obj;
+                    _Button31.Click += Button31_Click;
                 }
             }
         }
@@ -1491,16 +1463,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button32_Click;
                 if (_Button32 != null)
                 {
-                    _Button32.Click -= obj;
+                    _Button32.Click -= Button32_Click;
                 }
 
                 _Button32 = value;
                 if (_Button32 != null)
                 {
-                    _Button32.Click += obj;
+                    _Button32.Click += Button32_Click;
                 }
             }
         }
@@ -1515,16 +1486,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button33_Click;
                 if (_Button33 != null)
                 {
-                    _Button33.Click -= obj;
+                    _Button33.Click -= Button33_Click;
                 }
 
                 _Button33 = value;
                 if (_Button33 != null)
                 {
-                    _Button33.Click += obj;
+                    _Button33.Click += Button33_Click;
                 }
             }
         }
@@ -1539,16 +1509,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button34_Click;
                 if (_Button34 != null)
                 {
-                    _Button34.Click -= obj;
+                    _Button34.Click -= Button34_Click;
                 }
 
                 _Button34 = value;
                 if (_Button34 != null)
                 {
-                    _Button34.Click += obj;
+                    _Button34.Click += Button34_Click;
                 }
             }
         }
@@ -1563,16 +1532,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button35_Click;
                 if (_Button35 != null)
                 {
-                    _Button35.Click -= obj;
+                    _Button35.Click -= Button35_Click;
                 }
 
                 _Button35 = value;
                 if (_Button35 != null)
                 {
-                    _Button35.Click += obj;
+                    _Button35.Click += Button35_Click;
                 }
             }
         }
@@ -1587,16 +1555,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button36_Click;
                 if (_Button36 != null)
                 {
-                    _Button36.Click -= obj;
+                    _Button36.Click -= Button36_Click;
                 }
 
                 _Button36 = value;
                 if (_Button36 != null)
                 {
-                    _Button36.Click += obj;
+                    _Button36.Click += Button36_Click;
                 }
             }
         }
@@ -1611,16 +1578,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button37_Click;
                 if (_Button37 != null)
                 {
-                    _Button37.Click -= obj;
+                    _Button37.Click -= Button37_Click;
                 }
 
                 _Button37 = value;
                 if (_Button37 != null)
                 {
-                    _Button37.Click += obj;
+                    _Button37.Click += Button37_Click;
                 }
             }
         }
@@ -1635,16 +1601,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button38_Click;
                 if (_Button38 != null)
                 {
-                    _Button38.Click -= obj;
+                    _Button38.Click -= Button38_Click;
                 }
 
                 _Button38 = value;
                 if (_Button38 != null)
                 {
-                    _Button38.Click += obj;
+                    _Button38.Click += Button38_Click;
                 }
             }
         }
@@ -1659,16 +1624,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button39_Click;
                 if (_Button39 != null)
                 {
-                    _Button39.Click -= obj;
+                    _Button39.Click -= Button39_Click;
                 }
 
                 _Button39 = value;
                 if (_Button39 != null)
                 {
-                    _Button39.Click += obj;
+                    _Button39.Click += Button39_Click;
                 }
             }
         }
@@ -1683,16 +1647,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button40_Click;
                 if (_Button40 != null)
                 {
-                    _Button40.Click -= obj;
+                    _Button40.Click -= Button40_Click;
                 }
 
                 _Button40 = value;
                 if (_Button40 != null)
                 {
-                    _Button40.Click += obj;
+                    _Button40.Click += Button40_Click;
                 }
             }
         }
@@ -1707,16 +1670,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button41_Click;
                 if (_Button41 != null)
                 {
-                    _Button41.Click -= obj;
+                    _Button41.Click -= Button41_Click;
                 }
 
                 _Button41 = value;
                 if (_Button41 != null)
                 {
-                    _Button41.Click += obj;
+                    _Button41.Click += Button41_Click;
                 }
             }
         }
@@ -1731,16 +1693,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button42_Click;
                 if (_Button42 != null)
                 {
-                    _Button42.Click -= obj;
+                    _Button42.Click -= Button42_Click;
                 }
 
                 _Button42 = value;
                 if (_Button42 != null)
                 {
-                    _Button42.Click += obj;
+                    _Button42.Click += Button42_Click;
                 }
             }
         }
@@ -1755,16 +1716,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button43_Click;
                 if (_Button43 != null)
                 {
-                    _Button43.Click -= obj;
+                    _Button43.Click -= Button43_Click;
                 }
 
                 _Button43 = value;
                 if (_Button43 != null)
                 {
-                    _Button43.Click += obj;
+                    _Button43.Click += Button43_Click;
                 }
             }
         }
@@ -1779,16 +1739,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button44_Click;
                 if (_Button44 != null)
                 {
-                    _Button44.Click -= obj;
+                    _Button44.Click -= Button44_Click;
                 }
 
                 _Button44 = value;
                 if (_Button44 != null)
                 {
-                    _Button44.Click += obj;
+                    _Button44.Click += Button44_Click;
                 }
             }
         }
@@ -1803,16 +1762,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button45_Click;
                 if (_Button45 != null)
                 {
-                    _Button45.Click -= obj;
+                    _Button45.Click -= Button45_Click;
                 }
 
                 _Button45 = value;
                 if (_Button45 != null)
                 {
-                    _Button45.Click += obj;
+                    _Button45.Click += Button45_Click;
                 }
             }
         }
@@ -1830,19 +1788,17 @@ namespace SimpleDiscordBigTextTool
                 // Both mouse handlers are removed from the old panel and added to the new one
                 // together, so dragging needs both MouseDown and MouseMove wired to the same
                 // control.
-                MouseEventHandler obj = Panel1_MouseDown;
-                MouseEventHandler value2 = Panel1_MouseMove;
                 if (_Panel1 != null)
                 {
-                    _Panel1.MouseDown -= obj;
-                    _Panel1.MouseMove -= value2;
+                    _Panel1.MouseDown -= Panel1_MouseDown;
+                    _Panel1.MouseMove -= Panel1_MouseMove;
                 }
 
                 _Panel1 = value;
                 if (_Panel1 != null)
                 {
-                    _Panel1.MouseDown += obj;
-                    _Panel1.MouseMove += value2;
+                    _Panel1.MouseDown += Panel1_MouseDown;
+                    _Panel1.MouseMove += Panel1_MouseMove;
                 }
             }
         }
@@ -1859,19 +1815,17 @@ namespace SimpleDiscordBigTextTool
             {
                 // This uses the same paired wiring as Panel1, keeping the icon's press and move
                 // handlers on one control.
-                MouseEventHandler obj = PictureBox1_MouseDown;
-                MouseEventHandler value2 = PictureBox1_MouseMove;
                 if (_PictureBox1 != null)
                 {
-                    _PictureBox1.MouseDown -= obj;
-                    _PictureBox1.MouseMove -= value2;
+                    _PictureBox1.MouseDown -= PictureBox1_MouseDown;
+                    _PictureBox1.MouseMove -= PictureBox1_MouseMove;
                 }
 
                 _PictureBox1 = value;
                 if (_PictureBox1 != null)
                 {
-                    _PictureBox1.MouseDown += obj;
-                    _PictureBox1.MouseMove += value2;
+                    _PictureBox1.MouseDown += PictureBox1_MouseDown;
+                    _PictureBox1.MouseMove += PictureBox1_MouseMove;
                 }
             }
         }
@@ -1886,19 +1840,17 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                MouseEventHandler obj = Label1_MouseDown;
-                MouseEventHandler value2 = Label1_MouseMove;
                 if (_Label1 != null)
                 {
-                    _Label1.MouseDown -= obj;
-                    _Label1.MouseMove -= value2;
+                    _Label1.MouseDown -= Label1_MouseDown;
+                    _Label1.MouseMove -= Label1_MouseMove;
                 }
 
                 _Label1 = value;
                 if (_Label1 != null)
                 {
-                    _Label1.MouseDown += obj;
-                    _Label1.MouseMove += value2;
+                    _Label1.MouseDown += Label1_MouseDown;
+                    _Label1.MouseMove += Label1_MouseMove;
                 }
             }
         }
@@ -1944,16 +1896,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button1_Click;
                 if (_Button1 != null)
                 {
-                    _Button1.Click -= obj;
+                    _Button1.Click -= Button1_Click;
                 }
 
                 _Button1 = value;
                 if (_Button1 != null)
                 {
-                    _Button1.Click += obj;
+                    _Button1.Click += Button1_Click;
                 }
             }
         }
@@ -1968,16 +1919,15 @@ namespace SimpleDiscordBigTextTool
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = Button2_Click;
                 if (_Button2 != null)
                 {
-                    _Button2.Click -= obj;
+                    _Button2.Click -= Button2_Click;
                 }
 
                 _Button2 = value;
                 if (_Button2 != null)
                 {
-                    _Button2.Click += obj;
+                    _Button2.Click += Button2_Click;
                 }
             }
         }
